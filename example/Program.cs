@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
-using Milelix.PixelAlignControl;
 
 namespace Milelix.PixelAlignControl.Example
 {
@@ -23,17 +22,17 @@ namespace Milelix.PixelAlignControl.Example
         /// </summary>
         public string Pattern { get { return (string)GetValue(PatternProperty); } set { SetValue(PatternProperty, value); } }
 
-        // ContentCacheControl 的构造函数会先调用下面的重载，此时只有字段初始值可用。
+        // ContentCacheControl 的构造函数会先调用下面的重载，此时只有字段初始值可用；
+        // 它也已生成了 m_drawing。
         private string m_modules = string.Empty;
         private double m_moduleWidth;
-        private bool m_valid;
         private Size m_size;
         private Drawing m_drawing;
 
         /// <summary>
         /// 图案是否可用。
         /// </summary>
-        public override bool Valid { get { return m_valid; } }
+        public override bool Valid { get { return m_modules.Length > 0; } }
 
         /// <summary>
         /// 重新生成条码数据：每个模块占整数个设备像素，至少一个。
@@ -42,6 +41,7 @@ namespace Milelix.PixelAlignControl.Example
         {
             string pattern = Pattern ?? string.Empty;
             bool valid = pattern.Length > 0 && pattern.All(c => c == '0' || c == '1');
+            bool resultChanged = valid != Valid;
             m_modules = valid ? pattern : string.Empty;
             if (valid)
             {
@@ -50,11 +50,8 @@ namespace Milelix.PixelAlignControl.Example
                 m_moduleWidth = helper.PixelToWidth(pixels);
                 m_size = new Size(m_moduleWidth * pattern.Length, helper.PixelToHeight(helper.HeightToPixel(ActualHeight)));
             }
-            if (valid != m_valid)
-            {
-                m_valid = valid;
+            if (resultChanged)
                 OnBarcodeResultChanged(this);
-            }
         }
 
         /// <summary>
@@ -81,7 +78,6 @@ namespace Milelix.PixelAlignControl.Example
         protected override void OnRender(DrawingContext drawingContext)
         {
             base.OnRender(drawingContext);
-            if (m_drawing == null) return;
             double width = m_size.Width, height = m_size.Height;
             drawingContext.PushTransform(new TranslateTransform(
                 GetHorizontalAlignOffset(ref width), GetVerticalAlignOffset(ref height)));
