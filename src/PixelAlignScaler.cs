@@ -50,13 +50,13 @@ namespace Milelix.PixelAlignControl
 
             // Only a direct RotateTransform, or the first one among a group's direct children, is
             // considered. Nested groups are not searched.
-            bool correct = false;
-            var matrix = VisualTreeHelper.GetTransform(reference);
-            if (matrix != null)
+            bool isQuarterTurn = false;
+            var visualTransform = VisualTreeHelper.GetTransform(reference);
+            if (visualTransform != null)
             {
-                var rotateTransform = matrix as RotateTransform;
-                if (rotateTransform == null && matrix is TransformGroup)
-                    foreach (var transform in (matrix as TransformGroup).Children)
+                var rotateTransform = visualTransform as RotateTransform;
+                if (rotateTransform == null && visualTransform is TransformGroup)
+                    foreach (var transform in (visualTransform as TransformGroup).Children)
                         if (transform is RotateTransform)
                         {
                             rotateTransform = transform as RotateTransform;
@@ -70,14 +70,14 @@ namespace Milelix.PixelAlignControl
                     // and 450 is not folded to 90.
                     int angle = (int)(rotateTransform.Angle + 0.5); //负半径不处理
                     if (angle == 90 || angle == 270)
-                        correct = true;
+                        isQuarterTurn = true;
                 }
             }
 
             // The axes are swapped when exactly one of quarter-turn and landscape holds. For
             // example, 300x600 in portrait rotated 90 gives 600x300, and the same holds in
             // landscape with no rotation.
-            if (correct == IsLandscape)
+            if (isQuarterTurn == IsLandscape)
                 return new Size(HorizontalResolution, VerticalResolution);
             else
                 return new Size(VerticalResolution, HorizontalResolution);
