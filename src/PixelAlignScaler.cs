@@ -87,7 +87,7 @@ namespace Milelix.PixelAlignControl
         /// 96 is one device pixel per 1/96-inch unit, so at the defaults the helper conversions map
         /// units to pixels 1:1.
         /// </summary>
-        protected double _horizontalResolution = 96.0f;
+        protected double _horizontalResolution = 96.0;
         /// <summary>
         /// 水平方向分辨率
         /// </summary>
@@ -104,7 +104,7 @@ namespace Milelix.PixelAlignControl
             }
         }
 
-        protected double _verticalResolution = 96.0f;
+        protected double _verticalResolution = 96.0;
         /// <summary>
         /// 垂直方向分辨率
         /// </summary>
