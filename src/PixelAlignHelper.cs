@@ -63,12 +63,11 @@ namespace Milelix.PixelAlignControl
         /// <returns></returns>
         public Size PixelAlign(Size size)
         {
-            var resolution = Resolution;
             // Each side is rounded down to whole device pixels and converted back. For example, a
             // width of 100 at 300 dpi becomes 312 pixels, which is 99.84 units.
             return new Size(
-                Math.Floor(size.Width * resolution.Width / 96) * 96 / resolution.Width,
-                Math.Floor(size.Height * resolution.Height / 96) * 96 / resolution.Height);
+                Math.Floor(size.Width * Resolution.Width / 96) * 96 / Resolution.Width,
+                Math.Floor(size.Height * Resolution.Height / 96) * 96 / Resolution.Height);
         }
         #endregion
 
